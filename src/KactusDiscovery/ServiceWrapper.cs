@@ -11,6 +11,7 @@ namespace KactusDiscovery {
 
         public ServiceWrapper(string valueA, string valueB) {
             var factory = new ChannelFactory<T>(new NetTcpBinding(SecurityMode.None), new EndpointAddress("net.tcp://" + valueA + "/" + valueB));
+            KnownTypesBehavior.Apply(factory.Endpoint);
             this.Channel = factory.CreateChannel();
         }
     }
