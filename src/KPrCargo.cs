@@ -266,10 +266,12 @@ namespace KPrCargoBD {
         public void Set_Appserver(string valueA, string valueB) {
             this.g_valueA = valueA;
             this.g_valueB = valueB;
-            // A fresh channel replaces the old one, and the old channel is not closed here. The
+            // A fresh channel replaces the old one, which is aborted, as it may be broken. The
             // contract requires sessions, so server-side session state from the previous channel
             // does not carry over to the new one.
             var channelFactory = new ServiceWrapper<IKPrCargoWCF>(valueA, valueB);
+            if (com != null)
+                ((IClientChannel)com).Abort();
             this.com = channelFactory.Channel;
         }
 

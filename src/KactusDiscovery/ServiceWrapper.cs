@@ -13,6 +13,8 @@ namespace KactusDiscovery {
             var factory = new ChannelFactory<T>(new NetTcpBinding(SecurityMode.None), new EndpointAddress("net.tcp://" + valueA + "/" + valueB));
             KnownTypesBehavior.Apply(factory.Endpoint);
             this.Channel = factory.CreateChannel();
+            // The factory serves this one channel, so it is released when the channel closes or aborts.
+            ((ICommunicationObject)this.Channel).Closed += delegate { factory.Abort(); };
         }
     }
 }

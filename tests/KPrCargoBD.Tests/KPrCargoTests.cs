@@ -1,6 +1,8 @@
 namespace KPrCargoBD.Tests {
     using System;
     using System.IO;
+    using System.Linq;
+    using System.Net.NetworkInformation;
     using System.Runtime.InteropServices;
     using System.ServiceModel;
     using KPrCargoWCF;
@@ -44,9 +46,15 @@ namespace KPrCargoBD.Tests {
             object dataOut;
             cargo.Generic(new object[0], out dataOut);
             Assert.Equal("ana", ((object[])dataOut)[0]);
+            int connections = Connections();
             cargo.Set_Appserver(ServerFixture.Address, ServerFixture.Name);
             cargo.Generic(new object[0], out dataOut);
             Assert.Null(((object[])dataOut)[0]);
+            Assert.Equal(connections, Connections());
+        }
+
+        private static int Connections() {
+            return IPGlobalProperties.GetIPGlobalProperties().GetActiveTcpConnections().Count(c => c.RemoteEndPoint.Port == 8731 && c.State == TcpState.Established);
         }
 
         [Fact]
