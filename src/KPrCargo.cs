@@ -54,7 +54,7 @@ namespace KPrCargoBD {
             }
             catch (TimeoutException timeout)
             {
-                throw new System.Runtime.InteropServices.COMException(timeout.GetType().FullName + "  " + Message);
+                throw new COMException(timeout.GetType().FullName + "  " + Message);
             }
             catch (Exception ex)
             {
@@ -104,7 +104,7 @@ namespace KPrCargoBD {
             }
             catch (Exception ex)
             {
-                throw new System.Runtime.InteropServices.COMException(ex.GetType().FullName + ex.Message);
+                throw new COMException(ex.GetType().FullName + ex.Message);
             }
         }
 
@@ -260,7 +260,7 @@ namespace KPrCargoBD {
             // fields hold the latest login's results.
             int retorno = ProgramLogin(g_data_in, out g_data_out, out g_Txterror);
             if (retorno != 0)
-                throw new System.Runtime.InteropServices.COMException(g_Txterror);
+                throw new COMException(g_Txterror);
         }
 
         public void Set_Appserver(string valueA, string valueB) {
@@ -299,7 +299,7 @@ namespace KPrCargoBD {
                 // Both branches throw the same error, so the channel state does not change the
                 // outcome. Login failures are never retried, because InicializaServer itself calls
                 // this method.
-                if (((IClientChannel)com).State != System.ServiceModel.CommunicationState.Opened)
+                if (((IClientChannel)com).State != CommunicationState.Opened)
                     throw new COMException(ex.Message);
                 else
                     throw new COMException(ex.Message);
@@ -319,7 +319,7 @@ namespace KPrCargoBD {
             object[] arrData;
             // This does the same DBNull substitution as AS_DataRequest. Here too, a non-array
             // value fails in the cast before the try block.
-            if (pDataIN is System.DBNull)
+            if (pDataIN is DBNull)
             {
                 arrData = new object[1];
                 arrData[0] = "";
@@ -368,7 +368,7 @@ namespace KPrCargoBD {
             if (com != null) {
                 // The cast is valid because channels created by the WCF channel factory implement
                 // IClientChannel along with the contract.
-                if (((IClientChannel)com).State == System.ServiceModel.CommunicationState.Faulted) {
+                if (((IClientChannel)com).State == CommunicationState.Faulted) {
                     ((IClientChannel)com).Abort();
                 } else {
                     ((IClientChannel)com).Close();
