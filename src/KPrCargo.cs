@@ -69,10 +69,9 @@ namespace KPrCargoBD {
             if (Params is DBNull)
                 Params = "";
             object[] arrParams;
-            // Params is always an object[] here or something else to wrap. A DBNull was already
-            // replaced by "" above, so the DBNull test never changes the result. A scalar is
-            // wrapped in a one-element array because the service contract takes object[] by ref.
-            if (Params is object[] && !(Params is DBNull))
+            // A scalar is wrapped in a one-element array because the service contract takes
+            // object[] by ref.
+            if (Params is object[])
                 arrParams = (object[])Params;
             else
             {
@@ -428,8 +427,7 @@ namespace KPrCargoBD {
         public int GenerarRMT(object pDataIN) {
             try {
                 object[] arrData = (object[])pDataIN;
-                int retorno = com.GenerarRMT(arrData);
-                return retorno;
+                return com.GenerarRMT(arrData);
             } catch (FaultException ex) {
                 throw new COMException(ex.Message);
             } catch (CommunicationException e) {
