@@ -268,10 +268,10 @@ namespace KPrCargoBD {
             // A fresh channel replaces the old one, which is aborted, as it may be broken. The
             // contract requires sessions, so server-side session state from the previous channel
             // does not carry over to the new one.
-            var channelFactory = new ServiceWrapper<IKPrCargoWCF>(valueA, valueB);
+            var serviceWrapper = new ServiceWrapper<IKPrCargoWCF>(valueA, valueB);
             if (com != null)
                 ((IClientChannel)com).Abort();
-            this.com = channelFactory.Channel;
+            this.com = serviceWrapper.Channel;
         }
 
         public int ProgramLogin(object p_data_in, out object p_data_out, out string p_txtError)
