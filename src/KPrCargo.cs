@@ -83,7 +83,7 @@ namespace KPrCargoBD {
                 object v = com.AS_GetRecords(ProviderName, Count, out RecsOut, Options, CommandText, ref arrParams, ref OwnerData);
                 // The ref array the service sends back is discarded and the caller always gets ""
                 // in Params. A caller that expects output parameters here gets none.
-                Params = "";//no retono
+                Params = "";//no retorno
                 return v;
             }
             catch (FaultException ex)
@@ -94,7 +94,7 @@ namespace KPrCargoBD {
             {
                 InicializaServer();
                 object v = com.AS_GetRecords(ProviderName, Count, out RecsOut, Options, CommandText, ref arrParams, ref OwnerData);
-                Params = "";//no retono
+                Params = "";//no retorno
                 return v;
             }
             catch (TimeoutException timeout)
@@ -352,7 +352,7 @@ namespace KPrCargoBD {
         #endregion
 
         /// <summary>
-        /// This handler is empty and no subscription to it appears in the shown code.
+        /// This handler is empty, and nothing subscribes to it.
         /// </summary>
         private void OnChannelFaulted(object sender, EventArgs e) {
         }

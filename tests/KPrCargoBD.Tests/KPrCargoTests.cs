@@ -22,8 +22,8 @@ namespace KPrCargoBD.Tests {
     }
 
     /// <summary>
-    /// Drives KPrCargo through its public methods, as the MIDAS client does, one job of
-    /// ../shared/JOBS.md a test, then the rules and error paths the jobs rest on.
+    /// Drives KPrCargo through its public methods, as the MIDAS client does, one job a test,
+    /// then the rules and error paths the jobs rest on.
     /// </summary>
     public class KPrCargoTests : IClassFixture<ServerFixture> {
         private static KPrCargo Connect() {
